@@ -482,9 +482,11 @@ namespace RozszerzenieGT
                                         // Wingdings font below would be ignored.
                                         li.UseItemStyleForSubItems = false;
 
-                                        // ListViewItem.Name is the name of the first subitem.
-                                        // ZstGenerujSql finds the symbol through this name.
+                                        // ZstGenerujSql finds the symbol through the name of the
+                                        // first subitem. Under Mono ListViewItem.Name is not that
+                                        // name, so the first subitem is named as well.
                                         li.Name = "mag_Symbol";
+                                        li.SubItems[0].Name = li.Name;
                                         // Every active warehouse starts checked.
                                         li.Checked = true;
                                         // The warehouse id is kept here for ZstGenerujSql, which
@@ -747,9 +749,8 @@ namespace RozszerzenieGT
                 // Tag holds the boxed mag_Id read in PobierzMagazyny, so this cast works only
                 // while that column arrives as an int.
                 int mag_Id = (int)li.Tag;
-                // A lookup by the name "mag_Symbol" finds the first subitem, because
-                // ListViewItem.Name is stored on SubItems[0]. Renaming li.Name in PobierzMagazyny
-                // breaks this lookup.
+                // A lookup by the name "mag_Symbol" finds the first subitem, which PobierzMagazyny
+                // names so. Renaming it there breaks this lookup.
                 string mag_Symbol = li.SubItems["mag_Symbol"].Text;
 
                 // Each checked warehouse gives one stock column. The table alias is the warehouse

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Data.SqlClient;
@@ -80,9 +81,10 @@ namespace RozszerzenieGT.Tests
             ComboBox serwer = Pomocnik.Pole<ComboBox>(okno, "comboBoxSQLSeverNazwa");
             serwer.Text = "serwer-wpisany";
 
-            string tekst = Pomocnik.Komunikat(delegate { serwer.DroppedDown = true; }, DialogResult.OK);
+            List<string> teksty = Pomocnik.Komunikaty(delegate { serwer.DroppedDown = true; });
 
-            StringAssert.StartsWith("Pobranie listy serwerów nie powiodło się !", tekst);
+            Assert.AreEqual(1, teksty.Count);
+            StringAssert.StartsWith("Pobranie listy serwerów nie powiodło się !", teksty[0]);
             Assert.AreEqual("serwer-wpisany", serwer.Text);
         }
     }

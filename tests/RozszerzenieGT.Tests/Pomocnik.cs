@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -30,22 +31,24 @@ namespace RozszerzenieGT.Tests
         //---------------------------------------------------------------------
 
         /// <summary>
-        /// Wykonuje akcję, odpowiada na pierwsze okno komunikatu, które się w niej pojawi,
-        /// i zwraca jego tekst (null, gdy żadne się nie pojawiło).
+        /// Wykonuje akcję, odpowiada po kolei na okna komunikatów, które się w niej pojawią
+        /// (po odpowiedziach z listy OK), i zwraca ich teksty.
         /// </summary>
-        public static string Komunikat(Action akcja, DialogResult odpowiedz)
+        public static List<string> Komunikaty(Action akcja, params DialogResult[] odpowiedzi)
         {
-            string tekst = null;
+            List<string> teksty = new List<string>();
+            List<Form> odpowiedziane = new List<Form>();
             Timer timer = new Timer();
             timer.Interval = 50;
             timer.Tick += delegate
             {
                 foreach (Form f in new ArrayList(Application.OpenForms))
                 {
-                    if (f.GetType().Name == "MessageBoxForm" && tekst == null)
+                    if (f.GetType().Name == "MessageBoxForm" && !odpowiedziane.Contains(f))
                     {
-                        tekst = Pole<string>(f, "msgbox_text");
-                        f.DialogResult = odpowiedz;
+                        odpowiedziane.Add(f);
+                        teksty.Add(Pole<string>(f, "msgbox_text"));
+                        f.DialogResult = teksty.Count <= odpowiedzi.Length ? odpowiedzi[teksty.Count - 1] : DialogResult.OK;
                     }
                 }
             };
@@ -59,7 +62,7 @@ namespace RozszerzenieGT.Tests
                 timer.Stop();
                 timer.Dispose();
             }
-            return tekst;
+            return teksty;
         }
     }
 }
