@@ -176,12 +176,17 @@ namespace SqlServerStub
                 case 0xA7:                  // BIGVARCHAR
                 case 0xE7:                  // NVARCHAR
                 case 0xA5:                  // BIGVARBINARY
-                    ushort max = r.ReadUInt16();
-                    if (typ != 0xA5) r.ReadBytes(5);    // collation
-                    byte[] dane = max == 0xFFFF ? Plp(r) : Krotka(r);
+                case 0x23:                  // TEXT
+                case 0x63:                  // NTEXT
+                case 0x22:                  // IMAGE
+                    bool dlugi = typ < 0x70;
+                    int max = dlugi ? r.ReadInt32() : r.ReadUInt16();
+                    bool binarny = typ == 0xA5 || typ == 0x22;
+                    if (!binarny) r.ReadBytes(5);       // collation
+                    byte[] dane = !dlugi && max == 0xFFFF ? Plp(r) : Krotka(r, dlugi);
                     if (dane == null) return DBNull.Value;
-                    if (typ == 0xA5) return dane;
-                    return (typ == 0xA7 ? Tokeny.Cp1250 : Encoding.Unicode).GetString(dane);
+                    if (binarny) return dane;
+                    return (typ == 0xA7 || typ == 0x23 ? Tokeny.Cp1250 : Encoding.Unicode).GetString(dane);
 
                 default:
                     throw new NotSupportedException("Nieobsługiwany typ parametru 0x" + typ.ToString("X2"));
@@ -190,10 +195,11 @@ namespace SqlServerStub
 
         //---------------------------------------------------------------------
 
-        static byte[] Krotka(BinaryReader r)
+        static byte[] Krotka(BinaryReader r, bool dlugi)
         {
-            ushort dl = r.ReadUInt16();
-            return dl == 0xFFFF ? null : r.ReadBytes(dl);
+            // Długość na 2 bajtach, dla TEXT, NTEXT i IMAGE na 4; same jedynki to NULL
+            int dl = dlugi ? r.ReadInt32() : r.ReadUInt16();
+            return dl == -1 || (!dlugi && dl == 0xFFFF) ? null : r.ReadBytes(dl);
         }
 
         //---------------------------------------------------------------------

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Text;
 using System.Windows.Forms;
 using NUnit.Framework;
 
@@ -60,6 +62,28 @@ namespace RozszerzenieGT.Tests
             foreach (ListViewItem li in magazyny.Items)
                 wynik.Add(li.Checked);
             return wynik.ToArray();
+        }
+
+        //---------------------------------------------------------------------
+
+        /// <summary>
+        /// Odczyt z bazy podmiotu psql-em, na loginie programu (wynik bez ostatniego końca linii).
+        /// </summary>
+        private static string Psql(string sql)
+        {
+            ProcessStartInfo psi = new ProcessStartInfo("psql", "-h localhost -U sa -d firma1 -X -A -t -c \"" + sql + "\"");
+            psi.UseShellExecute = false;
+            psi.RedirectStandardOutput = true;
+            psi.StandardOutputEncoding = Encoding.UTF8;
+            psi.EnvironmentVariables["PGPASSWORD"] = "haslo";
+            psi.EnvironmentVariables["PGCLIENTENCODING"] = "UTF8";
+            using (Process psql = Process.Start(psi))
+            {
+                string wynik = psql.StandardOutput.ReadToEnd();
+                psql.WaitForExit();
+                Assert.AreEqual(0, psql.ExitCode, sql);
+                return wynik.Substring(0, wynik.Length - 1);
+            }
         }
 
         //---------------------------------------------------------------------
@@ -168,6 +192,42 @@ namespace RozszerzenieGT.Tests
             Pomocnik.Komunikaty(Pomocnik.Pole<Button>(okno, "btnZstKopiuj").PerformClick);
             linie[5] = null;
             Assert.AreEqual(string.Join(Environment.NewLine, Array.FindAll(linie, l => l != null)), Clipboard.GetText());
+        }
+
+        //---------------------------------------------------------------------
+
+        [Test]
+        public void InstalujZapisujeZestawienieWBaziePodmiotu()
+        {
+            Polacz("haslo");
+            podmiot.SelectedItem = Firma1;
+            magazyny.Items[2].Checked = false;
+            Pomocnik.Komunikaty(Pomocnik.Pole<Button>(okno, "btnZstKopiuj").PerformClick);
+            string id = Psql("select ide_Nastepny from gt_Identyfikator where ide_Tabela = 'zst__Ewid'");
+
+            List<string> teksty = Pomocnik.Komunikaty(Pomocnik.Pole<Button>(okno, "btnZstInstaluj").PerformClick, DialogResult.Yes);
+
+            Assert.AreEqual(2, teksty.Count);
+            StringAssert.StartsWith("Czy na pewno chcesz zainstalować zestawienie SQL w programie ?", teksty[0]);
+            StringAssert.StartsWith("Zestawienie SQL zostało zainstalowane w programie.", teksty[1]);
+            Assert.AreEqual("Multistany dla Subiekta GT|Dostarczone przez firmę MivoFen Jan Nowak - www.MivoFen.example|1|1|t",
+                Psql("select zst_Nazwa, zst_Opis, zst_Typ, zst_ProgFlagi, zst_User from zst__Ewid where zst_Id = " + id));
+            Assert.AreEqual(Clipboard.GetText(), Psql("select zst_Tresc from zst__Ewid where zst_Id = " + id));
+        }
+
+        //---------------------------------------------------------------------
+
+        [Test]
+        public void InstalujBezPotwierdzeniaNicNieZapisuje()
+        {
+            Polacz("haslo");
+            podmiot.SelectedItem = Firma1;
+            string przed = Psql("select count(*), max(ide_Nastepny) from zst__Ewid, gt_Identyfikator");
+
+            List<string> teksty = Pomocnik.Komunikaty(delegate { Kliknij("toolStripZstInstaluj"); }, DialogResult.No);
+
+            Assert.AreEqual(1, teksty.Count);
+            Assert.AreEqual(przed, Psql("select count(*), max(ide_Nastepny) from zst__Ewid, gt_Identyfikator"));
         }
 
         //---------------------------------------------------------------------
