@@ -123,7 +123,7 @@ namespace SqlServerStub
                         Smp(s, 0x08, s.Kolejka.Dequeue());
                 }
             }
-            catch (Exception ex) when (ex is IOException || ex is EndOfStreamException)
+            catch (IOException)
             {
             }
             catch (Exception ex)
