@@ -301,10 +301,14 @@ namespace SqlServerStub
         private static int ZamykajacyNawias(string sql, int otwierajacy)
         {
             int glebokosc = 0;
-            for (int i = otwierajacy; i >= 0 && i < sql.Length; i++)
+            for (int i = otwierajacy; i < sql.Length; i++)
             {
                 if (sql[i] == '\'')
+                {
                     i = sql.IndexOf('\'', i + 1);
+                    if (i < 0)
+                        break;
+                }
                 else if (sql[i] == '(')
                     glebokosc++;
                 else if (sql[i] == ')' && --glebokosc == 0)
