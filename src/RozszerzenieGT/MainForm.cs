@@ -53,6 +53,11 @@ namespace RozszerzenieGT
         /// </summary>
         private KeyValuePair<string, string> _podmiotBazaXml = new KeyValuePair<string, string>("", "");
 
+        /// <summary>
+        /// Czcionka znacznika magazynu głównego; jedna na okno, zwalniana z oknem.
+        /// </summary>
+        private Font fontWingdings = new Font("Wingdings", 10.5f);
+
         //---------------------------------------------------------------------
 
         public MainForm()
@@ -469,8 +474,6 @@ namespace RozszerzenieGT
                                 // Odczyt informacji o magazynach na serwerze
                                 using (SqlDataReader reader = cmd.ExecuteReader())
                                 {
-                                    Font fontWingdings = new Font("Wingdings", 10.5f);
-
                                     while (reader.Read())
                                     {
                                         // Cechy magazynu
@@ -863,6 +866,7 @@ namespace RozszerzenieGT
             if (disposing && (components != null))
             {
                 components.Dispose();
+                fontWingdings.Dispose();
             }
             base.Dispose(disposing);
         }
