@@ -799,7 +799,6 @@ namespace RozszerzenieGT
             {
                 ListViewItem li = listViewMagazyny.CheckedItems[i];
                 int mag_Id = (int)li.Tag;
-                string mag_Symbol = li.SubItems["mag_Symbol"].Text;
 
                 // These are inner joins, so an item appears only when it has a stock row in every
                 // chosen warehouse.
