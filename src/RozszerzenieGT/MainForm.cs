@@ -161,8 +161,7 @@ namespace RozszerzenieGT
                                         // Dodanie nazwy podmiotu
                                         if (nazwaPodmiotu != null)
                                         {
-                                            string k = Convert.ToString(nazwaPodmiotu);
-                                            _podmiotBazaXml = new KeyValuePair<string, string>(k, bazaXml);
+                                            _podmiotBazaXml = new KeyValuePair<string, string>(Convert.ToString(nazwaPodmiotu), bazaXml);
                                         }
                                     }
                                 }
@@ -380,9 +379,7 @@ namespace RozszerzenieGT
                                 // Dodanie nazwy podmiotu
                                 if (nazwaPodmiotu != null)
                                 {
-                                    string k = Convert.ToString(nazwaPodmiotu);
-
-                                    KeyValuePair<string, string> nazwaBaza = new KeyValuePair<string, string>(k, name);
+                                    KeyValuePair<string, string> nazwaBaza = new KeyValuePair<string, string>(Convert.ToString(nazwaPodmiotu), name);
                                     comboBoxPodmiot.Items.Add(nazwaBaza);
                                 }
                             }
