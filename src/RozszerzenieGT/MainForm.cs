@@ -616,7 +616,7 @@ namespace RozszerzenieGT
             Clipboard.SetText(zstSql);
 
             infoMsg = "";
-            infoMsg = infoMsg + "Zestawienie SQL zostało skopiowane do schowka !" + Environment.NewLine;
+            infoMsg += "Zestawienie SQL zostało skopiowane do schowka !" + Environment.NewLine;
             infoMsg += Environment.NewLine;
             infoMsg += "Możesz je wkleić w danych zestawienia SQL za pomocą skrótu klawiszowego Ctrl+V.";
 
@@ -718,10 +718,10 @@ namespace RozszerzenieGT
 
                 // Wyświetlenie komunikatu zakończenia
                 infoMsg = "";
-                infoMsg = infoMsg + "Zestawienie SQL zostało zainstalowane w programie." + Environment.NewLine;
+                infoMsg += "Zestawienie SQL zostało zainstalowane w programie." + Environment.NewLine;
                 infoMsg += Environment.NewLine;
-                infoMsg = infoMsg + "Znajduje się w module 'Widok->Zestawienia' " + Environment.NewLine;
-                infoMsg = infoMsg + "pod nazwą '" + nazwa + "'.";
+                infoMsg += "Znajduje się w module 'Widok->Zestawienia' " + Environment.NewLine;
+                infoMsg += "pod nazwą '" + nazwa + "'.";
 
                 MessageBox.Show(infoMsg, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
